@@ -1,0 +1,60 @@
+// Stand-in for the Unity engine (UnityEngine): audio sources and clips, state only (no sound). Not Unity's code; only what the game's scripts call.
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        private float m_length;
+        public float length => m_length;
+
+        internal AudioClip() { }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, m_length = (float)lengthSamples / frequency };
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public float pitch = 1f;
+        public bool loop;
+
+        // For the host and tests: the last clip started by any source or PlayClipAtPoint.
+        public static AudioClip LastPlayedClip;
+
+        private bool m_playing;
+        private float m_startTime;
+
+        // Playing from Play until Stop or the clip's end (scaled time; pitch is not taken into account).
+        public bool isPlaying => m_playing && clip && (loop || Time.time - m_startTime < clip.length);
+
+        public void Play()
+        {
+            if (!clip) return;
+            m_playing = true;
+            m_startTime = Time.time;
+            LastPlayedClip = clip;
+        }
+
+        public void Stop()
+        {
+            m_playing = false;
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+        {
+            if (clip) LastPlayedClip = clip;
+        }
+
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)
+        {
+            if (clip) LastPlayedClip = clip;
+        }
+    }
+
+    public class AudioListener : Behaviour
+    {
+    }
+}
