@@ -68,7 +68,7 @@ public static class Assets
 
     static Rigidbody Body(GameObject go, float drag = 0, bool kinematic = false)
     {
-        var rb = go.AddComponent<Rigidbody>();
+        var rb = go.GetComponent<Rigidbody>() ?? go.AddComponent<Rigidbody>();   // [RequireComponent] may have added it
         rb.useGravity = false;
         rb.drag = drag;
         rb.isKinematic = kinematic;

@@ -117,6 +117,8 @@ public static class Scenes
 
     static void BuildMansion()
     {
+        // First in the scene: its Start builds an empty mesh, so it must run before the generator bakes the torches.
+        var lighting = Obj("LightingMap", null, typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<LightingMap2D>();
         var manager = Obj("MansionManager").AddComponent<MansionManager>();
         manager.KeepCurrentMap = false;
         manager.GameOverClip = Assets.Clip("GameOver");
@@ -138,7 +140,6 @@ public static class Scenes
         generator.ShopPrefab = Assets.Shop;
         generator.HRooms = generator.VRooms = 4;
 
-        var lighting = Obj("LightingMap", null, typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<LightingMap2D>();
         lighting.AddLight(player.transform, Color.white, 8, 255, 192, 32, 16);
         Engine.SetField(manager, "m_dungeonGenerator", generator);
         Engine.SetField(manager, "m_lightingMap2d", lighting);

@@ -57,6 +57,7 @@ namespace CreativeSpore.GhostMansion
         int m_roomWidth = 15;
         int m_roomHeight = 9;
         int m_startGridIdx = -1;
+        GameObject m_goPortalSpawner;
         TilemapGroup m_tilemapGroup;
         Tilemap m_tilemapWallsOverlay;
         Tilemap m_tilemapWalls;
@@ -234,8 +235,10 @@ namespace CreativeSpore.GhostMansion
                                 player.transform.position = TilemapUtils.GetGridWorldPos(m_tilemapWalls, playerGridX, playerGridY);
 
                                 //set portal spawner position
-                                GameObject goPortalSpawner = GameObject.Find("ExitPortalSpawner");
-                                goPortalSpawner.transform.position = player.transform.position + Vector3.up * 0.00001f;
+                                // Find sees active objects only, and the spawner stays inactive until the books
+                                // are delivered, so the one found at the first generation is kept for key M.
+                                if (!m_goPortalSpawner) m_goPortalSpawner = GameObject.Find("ExitPortalSpawner");
+                                m_goPortalSpawner.transform.position = player.transform.position + Vector3.up * 0.00001f;
 
                                 //set shop room
                                 var leftRegionTiles = new List<int>(startRegion.regionTiles);

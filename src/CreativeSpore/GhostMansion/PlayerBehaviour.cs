@@ -108,9 +108,9 @@ namespace CreativeSpore.GhostMansion
         public int SelectedSpell
         {
             get { return m_selectedSpellIdx; }
-            // The lower bound is -1, not 0, so a value of -1 can get through and would make
-            // SpellCost and SpellCooldownProgress index out of range.
-            set { m_selectedSpellIdx = Mathf.Clamp(value, -1, m_casteableSkillBhv.CasteableSkills.Count - 1); }
+            // Clamped to a valid index of CastableSkills, so SpellCost and SpellCooldownProgress
+            // never index out of range.
+            set { m_selectedSpellIdx = Mathf.Clamp(value, 0, m_casteableSkillBhv.CasteableSkills.Count - 1); }
         }
 
         // Use this for initialization

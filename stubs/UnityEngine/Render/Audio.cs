@@ -48,9 +48,17 @@ namespace UnityEngine
             if (clip) LastPlayedClip = clip;
         }
 
+        // As Unity: a temporary "One shot audio" object playing the clip there, removed when the clip ends.
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)
         {
-            if (clip) LastPlayedClip = clip;
+            if (!clip) return;
+            var go = new GameObject("One shot audio");
+            go.transform.position = position;
+            var source = go.AddComponent<AudioSource>();
+            source.clip = clip;
+            source.volume = volume;
+            source.Play();
+            Destroy(go, clip.length);
         }
     }
 
