@@ -49,12 +49,12 @@ public static class Scenes
         item.HighlightClip = Assets.Clip("Highlight");
     }
 
-    static Camera MainCamera()
+    static Camera MainCamera(GameObject listener = null)
     {
         var go = Obj("Main Camera");
         go.tag = "MainCamera";
         go.transform.position = new Vector3(0, 0, -10);
-        go.AddComponent<AudioListener>();
+        (listener ?? go).AddComponent<AudioListener>();
         Obj("EventSystem").AddComponent<EventSystem>();
         return go.AddComponent<Camera>();
     }
@@ -144,7 +144,7 @@ public static class Scenes
         Engine.SetField(manager, "m_dungeonGenerator", generator);
         Engine.SetField(manager, "m_lightingMap2d", lighting);
 
-        var camera = MainCamera();
+        var camera = MainCamera(player);   // sounds fade with the distance to the player
         camera.gameObject.AddComponent<PixelPerfectCamera>();
         Obj("FloatingTextFactory").AddComponent<FloatingTextFactory>().FloatingTextPrefab = Assets.FloatingText;
         Obj("HiddenItems").AddComponent<HidePrefabInRandContainer>().PrefabToBeHidden = new[] { Assets.ManaCauldron };

@@ -197,12 +197,12 @@ public class PlayerTests
     {
         Harness.Start(1);
         var player = Player();
-        var ghost = Ghost(player, 0.5f, 0.08f);
+        var ghost = Ghost(player, 2.5f, 0.08f);   // the listener is on the player
         Harness.Spawn(Assets.Coins, player.transform.position + new Vector3(0.25f, 0.08f));   // collectibles let it through
-        Camera.main.transform.position = ghost.transform.position + new Vector3(2.5f, 0, 0);   // the listener
         Harness.Frames(1, KeyCode.RightArrow);
         var bolt = Shots(player).Single();
-        Harness.Frames(12);
+        for (int i = 0; i < 100 && ghost.Health == 2; ++i) Harness.Frames(1);
+        Harness.Frames(2);
         Assert.Equal(1, ghost.Health);
         Assert.Equal(Vector3.zero, bolt.GetComponent<Rigidbody>().velocity);
         Assert.True(bolt.transform.localScale.x > 1.2f);   // dying growth

@@ -93,7 +93,8 @@ namespace CreativeSpore.SuperTilemapEditor
 
         public void ClearMap()
         {
-            foreach (var obj in m_tileObjs.Values) if (obj) Destroy(obj);
+            // Everything placed under the map goes with it (tile objects, and what a script parented here), but the colliders.
+            foreach (Transform child in transform) if (!m_colliders.ContainsValue(child.gameObject)) Destroy(child.gameObject);
             m_tileObjs.Clear();
             m_cells.Clear();
             m_minX = m_maxX = m_minY = m_maxY = 0;
