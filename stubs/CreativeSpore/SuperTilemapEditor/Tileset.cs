@@ -39,8 +39,6 @@ namespace CreativeSpore.SuperTilemapEditor
         public const uint k_TileDataMask_TileId = 0x0000FFFF;
         public const uint k_TileDataMask_BrushId = 0x0FFF0000;
         public const int k_TileDataOffset_BrushId = 16;
-        public const uint k_TileFlag_FlipH = 0x40000000;
-        public const uint k_TileFlag_FlipV = 0x80000000;
 
         public List<Tile> Tiles = new List<Tile>();                 // index = tile id, null allowed
         public List<TilesetBrush> Brushes = new List<TilesetBrush>(); // index = brush id, null allowed

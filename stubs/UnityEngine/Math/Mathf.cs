@@ -32,8 +32,6 @@ namespace UnityEngine
             t = t * t * (3f - 2f * t);
             return to * t + from * (1f - t);
         }
-        public static bool Approximately(float a, float b) =>
-            Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
 
         // 2D gradient noise on an integer lattice, smoothly blended; result in 0..1 (0.5 on lattice points).
         static readonly int[] s_perm = MakePerm();

@@ -37,47 +37,6 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-        // For the core: a rotation that can be used safely (unit length; the all-zero `new Quaternion()` becomes identity,
-        // which is what Unity's transform ends up with when given it).
-        internal static Quaternion NormalizeSafe(Quaternion q)
-        {
-            float n = Mathf.Sqrt(Dot(q, q));
-            return n < 1e-6f ? identity : new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
-        }
-
-        // Euler angles in degrees (0..360) for Unity's z, x, y order.
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                Quaternion q = NormalizeSafe(this);
-                float m12 = 2f * (q.y * q.z - q.w * q.x);
-                float ex, ey, ez;
-                if (Mathf.Abs(m12) < 0.99999f)
-                {
-                    ex = (float)System.Math.Asin(-m12);
-                    ey = Mathf.Atan2(2f * (q.x * q.z + q.w * q.y), 1f - 2f * (q.x * q.x + q.y * q.y));
-                    ez = Mathf.Atan2(2f * (q.x * q.y + q.w * q.z), 1f - 2f * (q.x * q.x + q.z * q.z));
-                }
-                else
-                {
-                    // Looking straight up or down: put all the turn into y.
-                    ex = m12 < 0 ? Mathf.PI / 2f : -Mathf.PI / 2f;
-                    ey = Mathf.Atan2(-2f * (q.x * q.z - q.w * q.y), 1f - 2f * (q.y * q.y + q.z * q.z));
-                    ez = 0f;
-                }
-                return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
-            }
-            set { this = Euler(value); }
-        }
-
-        static float Wrap(float a)
-        {
-            a = a % 360f + 0f;   // + 0f turns -0 into 0
-            if (a < 0f) a += 360f;
-            return a >= 360f ? 0f : a;
-        }
-
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
             a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
             a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
