@@ -13,7 +13,6 @@ namespace UnityEngine
         static float s_timeScale = 1f;
 
         public static float deltaTime { get { return s_inFixedStep ? fixedDeltaTime : s_deltaTime; } }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get { return s_inFixedStep ? s_fixedTime : s_time; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
@@ -22,7 +21,6 @@ namespace UnityEngine
         internal static void BeginFrame(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
             s_deltaTime = dt * s_timeScale;
             s_time += s_deltaTime;
         }
@@ -42,7 +40,6 @@ namespace UnityEngine
     public static class Input
     {
         static HashSet<KeyCode> s_held = new HashSet<KeyCode>(), s_previous = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; private set; }
         public static int touchCount { get; private set; }
@@ -63,25 +60,19 @@ namespace UnityEngine
             throw new ArgumentException("Input Button " + buttonName + " is not setup.");
         }
 
-        // The keyboard part is A/D and S/W (the arrow keys cast spells in this game); a joystick adds the host's value.
+        // The keyboard axes: A/D and S/W (the arrow keys cast spells in this game).
         public static float GetAxis(string axisName)
         {
-            float value;
-            s_axes.TryGetValue(axisName, out value);
             switch (axisName)
             {
-                case "Horizontal": value += (GetKey(KeyCode.D) ? 1 : 0) - (GetKey(KeyCode.A) ? 1 : 0); break;
-                case "Vertical": value += (GetKey(KeyCode.W) ? 1 : 0) - (GetKey(KeyCode.S) ? 1 : 0); break;
-                default: if (!s_axes.ContainsKey(axisName)) throw new ArgumentException("Input Axis " + axisName + " is not setup.");
-                    break;
+                case "Horizontal": return (GetKey(KeyCode.D) ? 1 : 0) - (GetKey(KeyCode.A) ? 1 : 0);
+                case "Vertical": return (GetKey(KeyCode.W) ? 1 : 0) - (GetKey(KeyCode.S) ? 1 : 0);
             }
-            return Mathf.Clamp(value, -1, 1);
+            throw new ArgumentException("Input Axis " + axisName + " is not setup.");
         }
 
         /// <summary>host: the keys (and mouse buttons, as Mouse0..2) held from the next frame on.</summary>
         public static void SetKeys(IEnumerable<KeyCode> keys) { s_held = new HashSet<KeyCode>(keys); }
-        /// <summary>host: a joystick axis value.</summary>
-        public static void SetAxis(string axisName, float value) { s_axes[axisName] = value; }
         /// <summary>host: the mouse position in screen pixels and the number of touches.</summary>
         public static void SetPointer(Vector3 position, int touches = 0) { mousePosition = position; touchCount = touches; }
 
@@ -90,7 +81,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            s_held.Clear(); s_previous.Clear(); s_down.Clear(); s_axes.Clear();
+            s_held.Clear(); s_previous.Clear(); s_down.Clear();
             mousePosition = Vector3.zero;
             touchCount = 0;
         }

@@ -9,8 +9,6 @@ namespace UnityEngine
         public int pixelHeight = 480;
         private const float NearClipPlane = 0.3f;
 
-        public float aspect => (float)pixelWidth / pixelHeight;
-
         // The first enabled camera tagged "MainCamera".
         public static Camera main
         {
