@@ -28,7 +28,8 @@ public class MenuGroup : MonoBehaviour {
 
     public void GoBack()
     {
-        if (m_currentMenu.transform != transform.GetChild(0))
+        // No page opened yet is the first page: nothing to go back to.
+        if (m_currentMenu && m_currentMenu.transform != transform.GetChild(0))
         {
             ActivateMenu(transform.GetChild(0).name);
         }

@@ -61,8 +61,8 @@ public class SpawnFx : MonoBehaviour
         m_particles.transform.rotation = m_particles.transform.rotation * Quaternion.Euler(0, 0, ParticlesAngSpeed * Time.deltaTime);
 
         m_spawnTimer -= Time.deltaTime;
-        // Fill amount is never below 0 here, so the particles get Stop every frame.
-        if (m_image.fillAmount >= 0)
+        // The particles play while the fill runs and stop once it is full.
+        if (m_image.fillAmount >= 1)
         {
             m_particles.Stop();
         }

@@ -121,7 +121,8 @@ public class InterfaceTests
     public void Job26_Menus()
     {
         Harness.Start(0);
-        Harness.Frames(2);
+        Harness.Frames(2, KeyCode.Escape);   // on the first page: nothing to go back to
+        Assert.False(Harness.Logged("Exception"));
         var title = GameObject.Find("Title");
         var shadow = title.GetComponents<Shadow>().First(sh => !(sh is Outline));
         var outline = title.GetComponent<Outline>();
@@ -219,7 +220,7 @@ public class InterfaceTests
         Harness.Frames(6);
         Assert.Equal(1 - 0.12f / 0.3f, fx.GetComponent<SpriteRenderer>().color.a, 3);
         Harness.Frames(10);
-        Assert.False(fx.gameObject.activeSelf);   // back in the pool after its 0.3 s
+        Assert.True(fx == null);   // gone after its 0.3 s
 
         var fading = Harness.Spawn(Assets.AltarFx, Far);
         fading.GetComponent<FxBehaviour>().enabled = false;
@@ -269,6 +270,7 @@ public class InterfaceTests
         var fill = spawner.GetComponentInChildren<Image>();
         Harness.Frames(25);
         Assert.InRange(fill.fillAmount, 0.4f, 0.6f);
+        Assert.True(spawner.GetComponentInChildren<ParticleSystem>().isPlaying);   // while it fills
         Assert.Null(Object.FindObjectOfType<ExitPortal>());
         Harness.Frames(30);
         Assert.False(fill.enabled);

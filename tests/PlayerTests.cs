@@ -159,7 +159,7 @@ public class PlayerTests
         Harness.Frames(25);
         Assert.True(sprite.color.g < 0.1f);   // flashed red at half time
         Harness.Frames(30);
-        Assert.False(bomb.gameObject.activeSelf);
+        Assert.True(bomb == null);
         Assert.Equal(1, near.Health);
         Assert.Equal(2, far.Health);
         Assert.Equal(3, player.HealthBhv.Health);
@@ -177,7 +177,7 @@ public class PlayerTests
         var wall = Object.FindObjectsOfType<BrokenWall>().Single(w => w.transform.position.x > 50).GetComponent<HealthBehaviour>();
         Harness.Frames(1, KeyCode.RightArrow);   // a magic bolt hits the broken wall
         Harness.Frames(15);
-        Assert.Equal(0, Shots(player).Count(s => s.gameObject.activeSelf));
+        Assert.Empty(Shots(player));
         Assert.Equal(1, wall.Health);
         Harness.Frames(1, KeyCode.E);   // no bombs
         Assert.Null(Object.FindObjectOfType<BombBehaviour>());
@@ -210,7 +210,23 @@ public class PlayerTests
         Assert.Equal("Hit", sound.clip.name);
         Assert.InRange(sound.volume, 0.05f, 0.25f);   // 0.3 within 1, 0 past 4
         Harness.Frames(10);
-        Assert.False(bolt.gameObject.activeSelf);
+        Assert.True(bolt == null);
+    }
+
+    [Fact]
+    public void ABoltThatHitsNothingDiesOnceWithOneDeadFx()
+    {
+        Harness.Start(1);
+        var player = Player();
+        Harness.Frames(1, KeyCode.RightArrow);
+        var bolt = Shots(player).Single();
+        string deadFx = bolt.DeadFx.name + "(Clone)";
+        Harness.Frames(102);   // past its TimeToLive of 2 s
+        Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == deadFx);
+        Assert.Equal(Vector3.zero, bolt.GetComponent<Rigidbody>().velocity);
+        Harness.Frames(11);   // its DyingTime, 0.2 s
+        Assert.True(bolt == null);
+        Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == deadFx);
     }
 
     [Fact]
@@ -221,9 +237,12 @@ public class PlayerTests
         var hit = Ghost(player, 0.4f, 0.08f);
         var near = Ghost(player, 0.4f, 0.38f);
         var far = Ghost(player, 0.4f, 0.68f);
+        Harness.Frames(1);
+        hit.MaxHealth = 3;
+        hit.SetHealth(3);
         Cast(KeyCode.Alpha2, KeyCode.RightArrow);
         Harness.Frames(20);
-        Assert.Equal(0, hit.Health);   // full damage, 2
+        Assert.Equal(1, hit.Health);   // full damage, 2
         Assert.Equal(1, near.Health);   // half
         Assert.Equal(2, far.Health);
         Assert.Equal(4, player.HealthBhv.Health);   // the caster is spared
@@ -272,6 +291,43 @@ public class PlayerTests
         Assert.Equal(0, player.Mana);
         health.ApplyHealthModifier(-1);
         Assert.Equal(1, health.Health);
+    }
+
+    [Fact]
+    public void ShieldEndsAfterItsDurationTheSecondToo()
+    {
+        Harness.Start(1);
+        var player = Player(20);
+        var health = player.HealthBhv;
+        for (int i = 0; i < 2; ++i)
+        {
+            Cast(KeyCode.Alpha4, KeyCode.UpArrow);
+            Harness.Frames(248);   // Duration 5 s
+            Assert.NotNull(Object.FindObjectOfType<MagicShield>());
+            Harness.Frames(4);
+            Assert.Null(Object.FindObjectOfType<MagicShield>());
+            player.Mana = 10;
+            health.ApplyHealthModifier(-1);   // hits health again
+            Assert.Equal(3 - i, health.Health);
+            Assert.Equal(10, player.Mana);
+        }
+    }
+
+    [Fact]
+    public void ASecondBombWaitsItsFullFuse()
+    {
+        Harness.Start(1);
+        var player = Player();
+        player.Params.SetParam("Bomb", 2);
+        for (int i = 0; i < 2; ++i)
+        {
+            Harness.Frames(1, KeyCode.E);
+            var bomb = Object.FindObjectOfType<BombBehaviour>();
+            Harness.Frames(45);
+            Assert.True(bomb);
+            Harness.Frames(15);
+            Assert.True(bomb == null);
+        }
     }
 
     [Fact]

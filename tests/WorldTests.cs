@@ -112,6 +112,18 @@ public class WorldTests
     }
 
     [Fact]
+    public void AfterKeyMTheExitStaysShutUntilTheNewAltarsAreGone()
+    {
+        Player();
+        Harness.Frames(1, KeyCode.M);
+        Harness.Frames(60);
+        Assert.False(GameObject.Find("ExitPortalSpawner"));
+        foreach (var altar in Object.FindObjectsOfType<BookCircleBehaviour>()) Object.Destroy(altar.gameObject);
+        Harness.Frames(2);
+        Assert.True(GameObject.Find("ExitPortalSpawner"));
+    }
+
+    [Fact]
     public void Job17_OpenDoors()
     {
         var player = Player();
@@ -201,6 +213,22 @@ public class WorldTests
         Harness.Frames(150);
         Assert.Equal(2, ghosts());
         Assert.False(spawner.GetComponent<Renderer>().enabled);
+    }
+
+    [Fact]
+    public void AGhostAtZeroHealthGoesAndItsSpawnerRefills()
+    {
+        Player();
+        Tile(Assets.GhostSpawner, Spot).GetComponent<SpawnGenerator>().CreationDelay = 0.5f;
+        System.Func<CreatureController[]> ghosts = () => CreatureController.Instances.Where(c => Vector3.Distance(c.transform.position, Spot) < 1).ToArray();
+        Harness.Frames(150);
+        var ghost = ghosts()[0];
+        ghost.GetComponent<HealthBehaviour>().ApplyHealthModifier(-2);
+        Harness.Frames(1);
+        Assert.True(ghost == null);
+        Assert.Single(ghosts());
+        Harness.Frames(30);
+        Assert.Equal(2, ghosts().Length);
     }
 
     [Fact]

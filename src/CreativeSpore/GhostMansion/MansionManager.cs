@@ -110,8 +110,13 @@ namespace CreativeSpore.GhostMansion
                 }
             }
 
-            // The exit opens only once every circle is destroyed. If the scene has no circles at
-            // all, the exit is open from the first frame.
+            // The exit opens only once every circle is destroyed. Key M regenerates the map
+            // through the generator alone, so the circles are looked up again first. If the scene
+            // has no circles at all, the exit is open from the first frame.
+            if (!BookCircles.Any(x => x != null))
+            {
+                BookCircles = FindObjectsOfType<BookCircleBehaviour>();
+            }
             bool areAllBooksCollected = !BookCircles.Any(x => x != null);
             ExitPortal.SetActive(areAllBooksCollected);
         }

@@ -62,10 +62,10 @@ namespace CreativeSpore.GhostMansion
         void Update()
         {
             m_timer += Time.deltaTime;
-            // Past TimeToLive, Destroy is called again every frame until the pool removes the
-            // object.
-            if (m_timer >= TimeToLive)
+            // Past TimeToLive, the projectile dies once, as a hit makes it.
+            if (m_timer >= TimeToLive && !m_isDying)
             {
+                m_isDying = true;
                 Destroy();
             }
 
