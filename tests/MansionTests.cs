@@ -90,12 +90,15 @@ public class MansionTests
         Assert.Empty(Cells(walls, Assets.Wall));
         Assert.Empty(Object.FindObjectsOfType<DoorBehaviour>());
     }
-    [Fact]
-    public void GeneratorKeepsOneConnectedLayoutWithOneLockedDoorPerRegionPair()
+    [Theory]
+    [InlineData(3)]   // a seed whose first layouts are not one group or have fewer big regions
+    [InlineData(5)]   // 5, 7: the start and shop rooms are copied in after the regions are worked out: a border gap
+    [InlineData(7)]   // ending on a room's wall merges regions there, a gap the start room closes splits them
+    public void GeneratorKeepsOneConnectedLayoutWithOneLockedDoorPerRegionPair(int seed)
     {
-        Harness.Start(1, 3);   // a seed whose first layouts are not one group or have fewer big regions
+        Harness.Start(1, seed);
         Harness.Frames(1);
-        var walls = Map("Walls");
+        Tilemap walls = Map("Walls"), placeables = Map("Placeables");
         var regions = Regions();
         Assert.True(regions.Count >= 5);
         Assert.True(regions.Count(r => r.tiles.Count > 180) >= 3);
@@ -106,7 +109,29 @@ public class MansionTests
                 if (reached.Add(id)) todo.Enqueue(id);
         Assert.Equal(regions.Count, reached.Count);
 
-        int RegionOf(int x, int y) { return regions.FindIndex(r => r.tiles.Contains(y * walls.GridWidth + x)) + 1; }
+        // on the final map (start and shop rooms copied in) each open cell lies in one region's area, each area holds its key,
+        // the start area no book
+        int w = walls.GridWidth;
+        bool Open(int i) { int id = Id(walls, i % w, i / w); return id < 0 || id == Assets.Door || id == Assets.CounterDoor || Id(Map("Walls Overlay"), i % w, i / w) == Assets.BrokenWall; }
+        HashSet<int> Area(int i)
+        {
+            var area = new HashSet<int> { i };
+            var next = new Queue<int>(area);
+            while (next.Count > 0)
+            {
+                i = next.Dequeue();
+                foreach (int j in new[] { i - 1, i + 1, i - w, i + w })
+                    if (Open(j) && area.Add(j)) next.Enqueue(j);
+            }
+            return area;
+        }
+        var areas = regions.Select(r => Area(r.tiles.First(Open))).ToList();
+        Assert.All(Enumerable.Range(0, w * walls.GridHeight).Where(Open), i => Assert.Single(areas, a => a.Contains(i)));
+        Assert.All(areas, a => Assert.Single(Cells(placeables, Assets.Key), k => a.Contains(k.y * w + k.x)));
+        var (px, py) = Cell(Player.transform.position);
+        Assert.DoesNotContain(Enumerable.Range(Assets.Book, 4).SelectMany(id => Cells(placeables, id)), b => areas.Single(a => a.Contains(py * w + px)).Contains(b.y * w + b.x));
+
+        int RegionOf(int x, int y) { return areas.FindIndex(a => a.Contains(y * w + x)) + 1; }
         var doors = Cells(walls, Assets.LockedDoor).Select(c => (a: RegionOf(c.x, c.y - 1), b: RegionOf(c.x, c.y + 1))).ToList();
         Assert.All(doors, d => Assert.True(d.a > 0 && d.b > 0 && d.a != d.b));
         var linked = regions.SelectMany((r, i) => r.links.Where(l => l > i + 1).Select(l => (i + 1, l)));
@@ -174,6 +199,17 @@ public class MansionTests
         walls.UpdateMesh();
         Harness.Frames(1);
         Assert.True(((bool[])F(lm, "m_mapWalls"))[spot.x + spot.y * w]);
+    }
+
+    [Fact]
+    public void EveryTorchUpToTheMapsRightEdgeIsBaked()
+    {
+        Harness.Start(1);
+        Harness.Frames(1);
+        var lm = LightingMap2D.Instance;
+        var baked = (Color32[])F(lm, "m_bakedColors32");
+        var torches = Cells(Map("Walls Overlay"), Assets.Torch).Where(t => t.y > 0).ToList();
+        Assert.All(torches, t => Assert.True(baked[((t.y - 1) * lm.GridWidth + t.x) * 4].a < 255));
     }
 
     [Fact]

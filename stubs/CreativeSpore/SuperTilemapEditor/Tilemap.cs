@@ -21,7 +21,7 @@ namespace CreativeSpore.SuperTilemapEditor
         Dictionary<(int, int), uint> m_cells = new Dictionary<(int, int), uint>();
         Dictionary<(int, int), GameObject> m_tileObjs = new Dictionary<(int, int), GameObject>();
         Dictionary<(int, int), GameObject> m_colliders = new Dictionary<(int, int), GameObject>();
-        int m_minX, m_maxX, m_minY, m_maxY;   // bounds of the cells holding tiles (all 0 when none)
+        int m_minX, m_maxX, m_minY, m_maxY;   // bounds of the origin cell and the cells holding tiles
         bool m_boundsDirty, m_collidersDirty, m_meshUpdatePending;
 
         public int MinGridX { get { UpdateBounds(); return m_minX; } }
@@ -60,12 +60,7 @@ namespace CreativeSpore.SuperTilemapEditor
                 if (gridX == m_minX || gridX == m_maxX || gridY == m_minY || gridY == m_maxY) m_boundsDirty = true;
                 return;
             }
-            if (m_cells.Count == 0 && !m_boundsDirty)
-            {
-                m_minX = m_maxX = gridX;
-                m_minY = m_maxY = gridY;
-            }
-            else if (!m_boundsDirty)
+            if (!m_boundsDirty)
             {
                 m_minX = Math.Min(m_minX, gridX); m_maxX = Math.Max(m_maxX, gridX);
                 m_minY = Math.Min(m_minY, gridY); m_maxY = Math.Max(m_maxY, gridY);
@@ -142,14 +137,12 @@ namespace CreativeSpore.SuperTilemapEditor
         {
             if (!m_boundsDirty) return;
             m_boundsDirty = false;
-            m_minX = m_minY = int.MaxValue;
-            m_maxX = m_maxY = int.MinValue;
+            m_minX = m_maxX = m_minY = m_maxY = 0;
             foreach (var (x, y) in m_cells.Keys)
             {
                 m_minX = Math.Min(m_minX, x); m_maxX = Math.Max(m_maxX, x);
                 m_minY = Math.Min(m_minY, y); m_maxY = Math.Max(m_maxY, y);
             }
-            if (m_cells.Count == 0) m_minX = m_maxX = m_minY = m_maxY = 0;
         }
 
         void CreateTileObject((int x, int y) cell, uint tileData)
