@@ -16,7 +16,7 @@ public static class Assets
     public const int WallBrush = 1, TorchBrush = 7;
 
     public static Tileset Tileset;
-    public static GameObject Player, Bomb, MagicBolt, FireBall, LightningBolt, MagicShield, CastFx, DeadFx, ExplosionFx,
+    public static GameObject Player, Bomb, MagicBolt, FireBall, LightningBolt, MagicShield, CastFx, DeadFx, ProjectileDeadFx, ExplosionFx,
         AltarFx, BoltFx, ExitPortal, Ghost, Shop, FloatingText, Coins, Heart, HealthVial, ManaVial, ManaCauldron, BombItem, KeyItem;
     public static GameObject[] Books = new GameObject[4], Altars = new GameObject[4];
     public static TilemapGroup StartRoom, ShopRoom;
@@ -97,6 +97,8 @@ public static class Assets
         DeadFx = Fx("DeadFx", 2f);
         ExplosionFx = Fx("ExplosionFx", 0.5f);
         AltarFx = Fx("AltarFx", 1f);
+        ProjectileDeadFx = Obj("ProjectileDeadFx");
+        Sprited<DestroyFadeoutFx>(ProjectileDeadFx, "ProjectileDeadFx").TimeToLive = 0.2f;
         CreateCollectibles();
         CreateSkills();
         CreateCreatures();
@@ -169,7 +171,7 @@ public static class Assets
         projectile.Damage = damage;
         projectile.TimeToLive = 2;
         projectile.HitClip = Clip("Hit");
-        projectile.DeadFx = CastFx;
+        projectile.DeadFx = ProjectileDeadFx;
         return go;
     }
 
@@ -214,13 +216,15 @@ public static class Assets
         Body(Player, 10);
         Engine.SetField(Player.GetComponent<HealthBehaviour>(), "m_health", 4f);
         Player.AddComponent<DamageIndicatorFx>();
+        Player.AddComponent<PlayerTouchController>();
         player.BombPrefab = Bomb;
         player.DeadFxPrefab = DeadFx;
         player.ProjectileOffset = new Vector2(0, 0.08f);
         player.Sounds.damaged = Clip("Damaged");
         player.Sounds.dead = Clip("Dead");
         var damageFx = Obj("DamageFx", Player.transform).AddComponent<SpriteRendererAnimator>();
-        damageFx.Frames = new[] { Sprite("Damage0"), Sprite("Damage1") };
+        damageFx.Frames = new[] { Sprite("Damage0"), Sprite("Damage1"), null };   // blank last frame: played once, it hides again
+        damageFx.enabled = false;
         player.DamageFx = damageFx;
         Player.GetComponent<CastableSkills>().CasteableSkills.AddRange(new[] {
             Skill(MagicBolt, 1, 0.3f), Skill(FireBall, 3, 1), Skill(LightningBolt, 4, 2), Skill(MagicShield, 2, 5) });

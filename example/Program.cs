@@ -1,5 +1,6 @@
 // The start: does the host's part of the engine for the game. It registers and builds the scenes, loads scene 0,
 // then runs one frame per typed line (keys held that frame, e.g. "W D Alpha2"), "wait N", "click NAME", "show".
+// The argument "handheld" makes the device a handheld one.
 using System;
 using System.Linq;
 using System.Text;
@@ -11,8 +12,9 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    public static void Main()
+    public static void Main(string[] args)
     {
+        if (args.Contains("handheld")) SystemInfo.deviceType = DeviceType.Handheld;
         Scenes.Register();
         Engine.LoadScene(0);
         bool typed = false;

@@ -156,7 +156,9 @@ public static class Scenes
         MenuItem(Button("Exit", pause.transform, manager.Exit).gameObject);
         var pad = UI("VirtualPadHUD", null);
         manager.VPadHUD = pad.AddComponent<Canvas>();
-        pad.AddComponent<VirtualPad>();
+        var vpad = pad.AddComponent<VirtualPad>();
+        Button("Cast", pad.transform, () => vpad.PressButton(0));
+        Button("Bomb", pad.transform, () => vpad.PressButton(1));
         pad.SetActive(false);
     }
 

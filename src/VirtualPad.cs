@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// On-screen pad of handheld devices, placed on the pad HUD. Its sticks and buttons are read
-/// through the static methods, which also read the keyboard or joystick axes.
+/// On-screen pad of handheld devices, placed on the pad HUD. Its buttons are read through the
+/// static methods; the stick reads the keyboard or joystick axes.
 /// </summary>
 public class VirtualPad : MonoBehaviour
 {
@@ -21,8 +21,7 @@ public class VirtualPad : MonoBehaviour
     // The pad HUD while it is active.
     private static VirtualPad s_activePad;
 
-    private Vector2[] m_stickAxis = new Vector2[2];
-    private int[] m_buttonDownFrame = new int[] { -1, -1 };
+    private bool[] m_buttonDown = new bool[2];
 
     void OnEnable()
     {
@@ -35,48 +34,34 @@ public class VirtualPad : MonoBehaviour
         {
             s_activePad = null;
         }
-        m_stickAxis = new Vector2[2];
     }
 
     /// <summary>
-    /// Set by the on-screen stick of that side, (0, 0) when released.
-    /// </summary>
-    public void SetStickAxis(ePadId pad, Vector2 axis)
-    {
-        m_stickAxis[(int)pad] = axis;
-    }
-
-    /// <summary>
-    /// Called by an on-screen button (id is an eAxisId) when it is pressed.
+    /// Called by an on-screen button (id is an eAxisId) when it is pressed: down until the frame ends.
     /// </summary>
     public void PressButton(int id)
     {
-        m_buttonDownFrame[id] = Time.frameCount;
+        m_buttonDown[id] = true;
+    }
+
+    void LateUpdate()
+    {
+        m_buttonDown = new bool[2];
     }
 
     /// <summary>
-    /// The left side reads the "Horizontal" and "Vertical" axes plus the on-screen stick; the
-    /// right side only its on-screen stick.
+    /// The left side reads the "Horizontal" and "Vertical" axes; the right side has no stick.
     /// </summary>
     public static Vector2 SGetStickAxis(ePadId pad)
     {
-        Vector2 axis = Vector2.zero;
-        if (pad == ePadId.LeftSide)
-        {
-            axis = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
-        }
-        if (s_activePad)
-        {
-            axis += s_activePad.m_stickAxis[(int)pad];
-        }
-        return axis;
+        return pad == ePadId.LeftSide ? new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical")) : Vector2.zero;
     }
 
     /// <summary>
-    /// True in the frame the on-screen button was pressed.
+    /// True in the frame an on-screen button was pressed.
     /// </summary>
     public static bool SGetButtonDown(eAxisId id)
     {
-        return s_activePad && s_activePad.m_buttonDownFrame[(int)id] == Time.frameCount;
+        return s_activePad && s_activePad.m_buttonDown[(int)id];
     }
 }

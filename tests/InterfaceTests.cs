@@ -94,7 +94,8 @@ public class InterfaceTests
         var player = StartMansion();
         var sprite = player.GetComponent<SpriteRenderer>();
         var damageFx = (SpriteRendererAnimator)player.DamageFx;
-        Harness.Frames(5);   // the damage FX loop shows its second frame now
+        Harness.Frames(5);
+        Assert.Null(damageFx.SpriteRenderer.sprite);   // no damage FX before a hit
         player.HealthBhv.ApplyHealthModifier(-0.5f);
 
         var text = Object.FindObjectsOfType<Text>().Single(t => System.Text.RegularExpressions.Regex.IsMatch(t.text, @"^<size=\d+>-5</size>$"));
@@ -102,11 +103,12 @@ public class InterfaceTests
         Assert.Equal(Color.red, sprite.color);
         Assert.Same(Assets.Sprite("Damage0"), damageFx.SpriteRenderer.sprite);
         float y = text.transform.position.y;
-        Harness.Frames(15);
-        Assert.True(text.transform.position.y > y + 0.05f);
+        Harness.Frames(7);
         Assert.Same(Assets.Sprite("Damage1"), damageFx.SpriteRenderer.sprite);
+        Harness.Frames(8);
+        Assert.True(text.transform.position.y > y + 0.05f);
         Harness.Frames(10);
-        Assert.Same(Assets.Sprite("Damage1"), damageFx.SpriteRenderer.sprite);   // played once: stays on the last frame
+        Assert.Null(damageFx.SpriteRenderer.sprite);   // played once: rests on the blank last frame
         Assert.Equal(Color.white, sprite.color);
 
         player.HealthBhv.ApplyHealthModifier(-10);
@@ -221,9 +223,7 @@ public class InterfaceTests
         Harness.Frames(10);
         Assert.False(fx.gameObject.activeSelf);   // back in the pool after its 0.3 s
 
-        var fading = Harness.Spawn(Assets.AltarFx, Far);
-        fading.GetComponent<FxBehaviour>().enabled = false;
-        fading.AddComponent<DestroyFadeoutFx>().TimeToLive = 0.2f;
+        var fading = Harness.Spawn(Assets.ProjectileDeadFx, Far);
         Harness.Frames(5);
         Assert.Equal(0.5f, fading.GetComponent<SpriteRenderer>().color.a, 2);
         Harness.Frames(6);
@@ -279,7 +279,7 @@ public class InterfaceTests
     public void Job28_TouchDirection()
     {
         var player = StartMansion();
-        var touch = player.gameObject.AddComponent<PlayerTouchController>();
+        var touch = player.GetComponent<PlayerTouchController>();
         var camera = Object.FindObjectOfType<PixelPerfectCamera>().Camera;
         camera.transform.position = player.transform.position + new Vector3(0, 0, -10);
         Input.SetPointer(new Vector3(320 + 48, 240 + 48, 0));   // up and right of the player

@@ -115,9 +115,8 @@ namespace UnityEngine
 
     public static class Debug
     {
-        /// <summary>host: the log lines so far (the last thousand), and the lines drawn this frame.</summary>
+        /// <summary>host: the log lines so far (the last thousand).</summary>
         public static readonly List<string> Logs = new List<string>();
-        public static readonly List<KeyValuePair<Vector3, Vector3>> DrawnLines = new List<KeyValuePair<Vector3, Vector3>>();
         /// <summary>host: print log lines to the console as they come.</summary>
         public static bool Echo = true;
 
@@ -130,23 +129,19 @@ namespace UnityEngine
         }
 
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
-        public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
 
-        public static void DrawLine(Vector3 start, Vector3 end) { DrawLine(start, end, Color.white); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { DrawnLines.Add(new KeyValuePair<Vector3, Vector3>(start, end)); }
-        public static void DrawRay(Vector3 start, Vector3 dir) { DrawLine(start, start + dir); }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { DrawLine(start, start + dir, color); }
-
-        internal static void BeginFrame() { DrawnLines.Clear(); }
+        // Not drawn (no renderer).
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     public static class SystemInfo
     {
-        public static DeviceType deviceType { get { return DeviceType.Desktop; } }
+        /// <summary>Desktop unless the host sets it.</summary>
+        public static DeviceType deviceType { get; set; } = DeviceType.Desktop;
     }
 
     [Serializable]
@@ -155,7 +150,6 @@ namespace UnityEngine
         internal static readonly Dictionary<int, string> s_names = new Dictionary<int, string> { { 0, "Default" } };
         [SerializeField] int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int mask) { return new LayerMask { m_Mask = mask }; }
 

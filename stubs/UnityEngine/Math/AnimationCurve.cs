@@ -35,8 +35,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => m_Keys.Length;
-
         // Cubic Hermite between the two keys around t, using their tangents; clamped outside the keys.
         public float Evaluate(float t)
         {

@@ -27,15 +27,6 @@ namespace UnityEngine
             }
         }
 
-        public Bounds bounds
-        {
-            get
-            {
-                UpdateBox();
-                return new Bounds((m_min + m_max) * 0.5f, m_max - m_min);
-            }
-        }
-
         internal abstract void UpdateBox();
 
         internal bool Live { get { return !m_destroyed && enabled && m_gameObject.activeInHierarchy; } }

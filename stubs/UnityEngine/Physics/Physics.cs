@@ -15,35 +15,26 @@ namespace UnityEngine
 
     public class Collision
     {
-        internal Collision(Collider other, Rigidbody body, GameObject otherObject, ContactPoint[] contacts)
+        internal Collision(Rigidbody body, GameObject otherObject, ContactPoint[] contacts)
         {
-            collider = other;
-            rigidbody = body;
             gameObject = body ? body.gameObject : otherObject;   // as Unity: the other body's object, else the collider's
             this.contacts = contacts;
         }
 
-        public Collider collider { get; }
-        public Rigidbody rigidbody { get; }
         public GameObject gameObject { get; }
         public ContactPoint[] contacts { get; }
     }
 
     public struct RaycastHit
     {
-        internal RaycastHit(Collider c, Vector3 point, Vector3 normal, float distance)
+        internal RaycastHit(Collider c, float distance)
         {
             collider = c;
-            this.point = point;
-            this.normal = normal;
             this.distance = distance;
         }
 
         public Collider collider { get; }
-        public Vector3 point { get; }
-        public Vector3 normal { get; }
         public float distance { get; }
-        public Transform transform { get { return collider.m_body ? collider.m_body.transform : collider.transform; } }
     }
 
     public static class Physics
@@ -53,7 +44,6 @@ namespace UnityEngine
         static readonly string[] s_triggerMsg = { "OnTriggerEnter", "OnTriggerStay", "OnTriggerExit" };
         static readonly string[] s_collisionMsg = { "OnCollisionEnter", "OnCollisionStay", "OnCollisionExit" };
         static readonly ContactPoint[] s_noContacts = new ContactPoint[0];
-        static readonly uint[] s_ignore = new uint[32];
 
         struct Contact
         {
@@ -77,13 +67,8 @@ namespace UnityEngine
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ((s_ignore[layer1] >> layer2) & 1) != 0; }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore) { s_ignore[layer1] |= 1u << layer2; s_ignore[layer2] |= 1u << layer1; }
-            else { s_ignore[layer1] &= ~(1u << layer2); s_ignore[layer2] &= ~(1u << layer1); }
-        }
+        // Every layer collides with every other (Unity's default matrix; the game changes none).
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return false; }
 
         // ---- queries (triggers included, as Unity's default) ----
 
@@ -134,11 +119,8 @@ namespace UnityEngine
                 if (!c.Live || ((mask >> c.gameObject.layer) & 1) == 0) continue;
                 c.UpdateBox();
                 float t;
-                int axis;
-                if (!Slab(c, origin, d, out t, out axis) || t > maxDistance) continue;
-                Vector3 n = Vector3.zero;
-                n[axis] = d[axis] > 0 ? -1f : 1f;
-                var hit = new RaycastHit(c, origin + d * t, n, t);
+                if (!Slab(c, origin, d, out t) || t > maxDistance) continue;
+                var hit = new RaycastHit(c, t);
                 all?.Add(hit);
                 if (!any || t < best.distance) best = hit;
                 any = true;
@@ -148,11 +130,10 @@ namespace UnityEngine
         }
 
         // Ray against box (slab method). A ray starting inside a box does not hit it, as in Unity.
-        static bool Slab(Collider c, Vector3 o, Vector3 d, out float t, out int axis)
+        static bool Slab(Collider c, Vector3 o, Vector3 d, out float t)
         {
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
             t = 0f;
-            axis = 0;
             for (int i = 0; i < 3; ++i)
             {
                 float lo = c.m_min[i], hi = c.m_max[i], oi = o[i], di = d[i];
@@ -163,7 +144,7 @@ namespace UnityEngine
                 }
                 float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
                 if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
-                if (t1 > tmin) { tmin = t1; axis = i; }
+                if (t1 > tmin) tmin = t1;
                 if (t2 < tmax) tmax = t2;
             }
             if (tmin > tmax || tmin < 0f) return false;
@@ -321,8 +302,6 @@ namespace UnityEngine
 
         static float Overlap(Collider a, Collider b, int i) { return Math.Min(a.m_max[i], b.m_max[i]) - Math.Max(a.m_min[i], b.m_min[i]); }
 
-        static bool Ignored(Collider a, Collider b) { return GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer); }
-
         // Pushes a non-kinematic body out of the solid colliders it overlaps, largest overlap first, along the axis
         // (x or y) of least penetration; the velocity into the surface is dropped. Two free bodies share it by mass.
         static void PushOut(Collider a)
@@ -352,7 +331,7 @@ namespace UnityEngine
 
         static void AddPush(Collider a, Collider b)
         {
-            if (b.isTrigger || Ignored(a, b)) return;
+            if (b.isTrigger) return;
             float px = Overlap(a, b, 0), py = Overlap(a, b, 1);
             if (px > 0f && py > 0f && Overlap(a, b, 2) > 0f) s_push.Add(new KeyValuePair<float, Collider>(px * py, b));
         }
@@ -369,7 +348,6 @@ namespace UnityEngine
         // Records the pair's contact this step: triggers need a real overlap, solid pairs (with a free body) may touch within Skin.
         static void Touch(Collider a, Collider b)
         {
-            if (Ignored(a, b)) return;
             bool trigger = a.isTrigger || b.isTrigger;
             if (!trigger && a.m_body.isKinematic && (b.m_body == null || b.m_body.isKinematic)) return;
             float need = trigger ? 0f : -Skin;
@@ -396,9 +374,9 @@ namespace UnityEngine
                 return;
             }
             To(k.ga, k.ra, s_collisionMsg[phase],
-                new Collision(k.b, k.rb, k.gb, phase == 2 ? s_noContacts : new[] { new ContactPoint(k.point, k.normal) }));
+                new Collision(k.rb, k.gb, phase == 2 ? s_noContacts : new[] { new ContactPoint(k.point, k.normal) }));
             To(k.gb, k.rb, s_collisionMsg[phase],
-                new Collision(k.a, k.ra, k.ga, phase == 2 ? s_noContacts : new[] { new ContactPoint(k.point, -k.normal) }));
+                new Collision(k.ra, k.ga, phase == 2 ? s_noContacts : new[] { new ContactPoint(k.point, -k.normal) }));
         }
 
         // To the collider's object, and to its body's object when that is a parent.

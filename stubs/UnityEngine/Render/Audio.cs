@@ -19,28 +19,17 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
-        public bool loop;
 
         // For the host and tests: the last clip started by any source or PlayClipAtPoint.
         public static AudioClip LastPlayedClip;
 
-        private bool m_playing;
-        private float m_startTime;
-
-        // Playing from Play until Stop or the clip's end (scaled time; pitch is not taken into account).
-        public bool isPlaying => m_playing && clip && (loop || Time.time - m_startTime < clip.length);
-
         public void Play()
         {
-            if (!clip) return;
-            m_playing = true;
-            m_startTime = Time.time;
-            LastPlayedClip = clip;
+            if (clip) LastPlayedClip = clip;
         }
 
         public void Stop()
         {
-            m_playing = false;
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)

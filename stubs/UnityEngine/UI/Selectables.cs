@@ -8,13 +8,11 @@ namespace UnityEngine.UI
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor;
         public Color highlightedColor;
         public Color disabledColor;
 
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
-            normalColor = new Color32(255, 255, 255, 255),
             highlightedColor = new Color32(245, 245, 245, 255),
             disabledColor = new Color32(200, 200, 200, 128),
         };
