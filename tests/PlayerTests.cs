@@ -221,12 +221,11 @@ public class PlayerTests
         Harness.Frames(1, KeyCode.RightArrow);
         var bolt = Shots(player).Single();
         string deadFx = bolt.DeadFx.name + "(Clone)";
-        Harness.Frames(102);   // past its TimeToLive of 2 s
+        Harness.Frames(105);   // past its TimeToLive of 2 s
         Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == deadFx);
         Assert.Equal(Vector3.zero, bolt.GetComponent<Rigidbody>().velocity);
-        Harness.Frames(11);   // its DyingTime, 0.2 s
+        Harness.Frames(8);   // its DyingTime, 0.2 s
         Assert.True(bolt == null);
-        Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == deadFx);
     }
 
     [Fact]

@@ -25,6 +25,7 @@ namespace UnityEngine
         private float m_stopTime = float.NegativeInfinity;
         private readonly List<Particle> m_particles = new List<Particle>();
 
+        public bool isPlaying => m_playing;
         public int particleCount => m_particles.Count;
 
         public void Play()
