@@ -46,7 +46,7 @@ public class VirtualPad : MonoBehaviour
 
     void LateUpdate()
     {
-        m_buttonDown = new bool[2];
+        m_buttonDown[0] = m_buttonDown[1] = false;
     }
 
     /// <summary>
