@@ -20,6 +20,15 @@ public class DamageIndicatorFx : MonoBehaviour
         m_healthBhv.OnHealthModified += OnHealthModified;
     }
 
+    void OnEnable()
+    {
+        // Enabled again after OnDisable: subscribe again (the first time, Start does it).
+        if (m_healthBhv)
+        {
+            m_healthBhv.OnHealthModified += OnHealthModified;
+        }
+    }
+
     void OnDisable()
     {
         if(m_healthBhv)

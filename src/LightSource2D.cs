@@ -75,11 +75,12 @@ public class LightSource2D : MonoBehaviour
 
     /// <summary>
     /// Replaces the centre row and column with the average of the lines on either side, hiding the
-    /// seams where quadrants meet. For example 100 and 60 give 80. It needs Radius &gt;= 2, or
-    /// index Radius-2 goes negative.
+    /// seams where quadrants meet. For example 100 and 60 give 80. Radius 1 is the centre alone,
+    /// with no cross to smooth.
     /// </summary>
     void SmoothCross()
     {
+        if (Radius < 2) return;
         int dim = 2 * Radius - 1;
         int rm1 = Radius - 2;
         int r = Radius - 1;

@@ -63,7 +63,8 @@ public class SpookyTextFx : MonoBehaviour {
             shadowOffset.y = ShadowDistY * valuey * valuez;
             c.a = ShadowAlpha - shadowOffset.magnitude/(0.5f*(ShadowDistX+ShadowDistY));
         }
-        if (AlphaPow2) c.a *= c.a;
+        // A negative alpha squares to zero, not to a visible one.
+        if (AlphaPow2) c.a *= Mathf.Max(0, c.a);
 
         shadow.effectDistance = shadowOffset + ShadowOffset;
         shadow.effectColor = c;

@@ -89,6 +89,17 @@ public class MansionTests
         Harness.Frames(1, KeyCode.N);
         Assert.Empty(Cells(walls, Assets.Wall));
         Assert.Empty(Object.FindObjectsOfType<DoorBehaviour>());
+
+        // rooms with a walled-in pot: that one-cell region has no free cell for its key, and M still builds the map
+        Engine.CreatingAssets = true;
+        var closet = Assets.TilemapGroup("Closet", "Floor", "Walls", "Walls Overlay", "Placeables");
+        Assets.Fill(closet, new[] { "###T###.###T###", "#.............#", "#..p.......p..#", "......###......", "......#p#......", "......###......", "#.............#", "#...s.....w...#", "####.##.##.####" });
+        Engine.CreatingAssets = false;
+        Object.FindObjectOfType<DungeonRoomGenerator>().RoomPrefabs = new List<TilemapGroup> { closet };
+        Debug.Logs.Clear();
+        Harness.Frames(1, KeyCode.M);
+        Assert.Equal(new[] { "Iters 100" }, Debug.Logs);
+        Assert.NotEmpty(Object.FindObjectsOfType<DoorBehaviour>());
     }
     [Theory]
     [InlineData(3)]   // a seed whose first layouts are not one group or have fewer big regions

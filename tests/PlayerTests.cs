@@ -48,9 +48,12 @@ public class PlayerTests
         Harness.Frames(40, KeyCode.D, KeyCode.W);
         Assert.InRange(player.transform.position.x, 100.2f, 100.24f);   // stopped by the wall
         Assert.True(player.transform.position.y > 100.2f);
-        Assert.True(rb.velocity.y > 0.7f);   // slides with the full force along the wall (0.57 without the slide)
+        Assert.True(rb.velocity.y > 0.65f);   // slides along the wall with (1 + 0.71) / 2 of the force (0.57 without the slide)
         Harness.Frames(10, KeyCode.A);
         Assert.True(player.transform.localScale.x > 0);   // faces left
+        rb.velocity = new Vector3(-1, 0, 0);
+        Harness.Frames(1, KeyCode.D);
+        Assert.True(rb.velocity.x > -0.6f);   // against the motion the force is 1.5 times as strong (-0.64 without)
     }
 
     [Fact]
@@ -284,12 +287,12 @@ public class PlayerTests
         health.ApplyHealthModifier(-1);   // paid from mana, twice the damage
         Assert.Equal(4, health.Health);
         Assert.Equal(1, player.Mana);
-        health.ApplyHealthModifier(-3);   // mana 1 takes 1, lets 2 through
-        Assert.Equal(2, health.Health);
-        Harness.Frames(1);
+        health.ApplyHealthModifier(-3);   // mana 1 pays for 0.5, lets 2.5 through
+        Assert.Equal(1.5f, health.Health);
         Assert.Equal(0, player.Mana);
-        health.ApplyHealthModifier(-1);
-        Assert.Equal(1, health.Health);
+        health.ApplyHealthModifier(-1);   // no mana left: all goes through
+        Assert.Equal(0.5f, health.Health);
+        Assert.Equal(0, player.Mana);
     }
 
     [Fact]

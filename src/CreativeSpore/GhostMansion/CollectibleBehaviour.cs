@@ -83,7 +83,7 @@ namespace CreativeSpore.GhostMansion
                 float desired_t = maxT / 2;
                 m_jumpSpeed = JumpingSpeed - Gravity * desired_t;
                 Vector3 pos = CollectibleSprite.transform.localPosition;
-                pos.y += m_jumpSpeed * desired_t - 0.5f * Gravity * desired_t * desired_t;
+                pos.y += JumpingSpeed * desired_t - 0.5f * Gravity * desired_t * desired_t;
                 CollectibleSprite.transform.localPosition = pos;
             }
 

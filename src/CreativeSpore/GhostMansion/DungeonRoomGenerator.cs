@@ -137,14 +137,14 @@ namespace CreativeSpore.GhostMansion
                 lm.GridHeight = m_tilemapWalls.GridHeight;
                 lm.BuildMesh();
 
-                // The array is filled row by row at index x + y * GridWidth.
+                // The array is filled row by row at index x + y * lm.GridWidth.
                 bool[] wallMap = new bool[lm.GridWidth * lm.GridHeight];
-                for (int y = 0; y < GridHeight; ++y)
+                for (int y = 0; y < lm.GridHeight; ++y)
                 {
-                    for (int x = 0; x < GridWidth; ++x)
+                    for (int x = 0; x < lm.GridWidth; ++x)
                     {
                         var tile = m_tilemapWalls.GetTile(x, y);
-                        wallMap[x + y * GridWidth] = tile != null && tile.collData.type != eTileCollider.None;
+                        wallMap[x + y * lm.GridWidth] = tile != null && tile.collData.type != eTileCollider.None;
                     }
                 }
                 lm.SetWallMap(wallMap);
@@ -403,6 +403,8 @@ namespace CreativeSpore.GhostMansion
             // Candidates are region tiles that have no broken wall overlay, no placeable and no
             // wall tile yet. This keeps items from stacking on one cell.
             var placeablesInRegionIdxList = regionTiles.Where((x) => !HasBrokenWall(x) && !HasPlaceable(x) && !HasWall(x)).ToList();
+            // A region with no free cell left gets no item.
+            if (placeablesInRegionIdxList.Count == 0) return;
             int tileIdx = placeablesInRegionIdxList[UnityEngine.Random.Range(0, placeablesInRegionIdxList.Count)];
             m_tilemapPlaceables.SetTileData(tileIdx % GridWidth, tileIdx / GridWidth, itemTileId);
         }

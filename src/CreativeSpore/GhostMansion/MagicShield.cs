@@ -45,12 +45,11 @@ namespace CreativeSpore.GhostMansion
         {
             if (value < 0)
             {
-                float absorbAmount = m_player.Mana;
-                // Absorbs the smaller of damage and current mana, e.g. 3 damage with 2 mana
-                // absorbs 2 and lets 1 through.
+                float absorbAmount = m_player.Mana / AbsorbManaCostFactor;
+                // Absorbs the smaller of damage and what the mana can pay, e.g. 3 damage with 2 mana
+                // absorbs 1 and lets 2 through.
                 float damageAfterBlocking = absorbAmount > -value ? -value : absorbAmount;
-                // Each absorbed point costs AbsorbManaCostFactor mana, so with the default 2 mana
-                // can go negative.
+                // Each absorbed point costs AbsorbManaCostFactor mana, so mana ends at 0 at the least.
                 m_player.Mana -= damageAfterBlocking * AbsorbManaCostFactor; 
                 value += damageAfterBlocking;
             }

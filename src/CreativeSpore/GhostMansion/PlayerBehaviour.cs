@@ -353,7 +353,7 @@ namespace CreativeSpore.GhostMansion
             // raw stick and is cleared after use.
             if (m_movingAxis == Vector3.zero)
                 m_movingAxis = movingAxis;
-            m_rigidBody.AddForce(m_movingAxis.normalized * MovingForce);
+            m_rigidBody.AddForce(m_movingAxis * MovingForce * oppMult);
             m_movingAxis = Vector3.zero;
         }
 
