@@ -1,4 +1,4 @@
-// The HUD, damage feedback, menus, effects and touch direction (jobs 23, 24, 26, 27, 28), through the example's scenes.
+// The HUD, damage feedback, menus, effects and touch direction, through the example's scenes.
 using System.Linq;
 using CreativeSpore.GhostMansion;
 using CreativeSpore.SuperTilemapEditor;
@@ -29,7 +29,7 @@ public class InterfaceTests
     static Sprite[] HeartSprites(PlayerHUD hud) { return hud.HeartsGrid.GetComponentsInChildren<Image>().Select(i => i.sprite).ToArray(); }
 
     [Fact]
-    public void Job23_HUD()
+    public void HUD()
     {
         var player = StartMansion();
         var hud = PlayerHUD.Instance;
@@ -89,7 +89,7 @@ public class InterfaceTests
     }
 
     [Fact]
-    public void Job24_DamageFeedbackAndDeath()
+    public void DamageFeedbackAndDeath()
     {
         var player = StartMansion();
         var sprite = player.GetComponent<SpriteRenderer>();
@@ -120,7 +120,7 @@ public class InterfaceTests
     }
 
     [Fact]
-    public void Job26_Menus()
+    public void Menus()
     {
         Harness.Start(0);
         Harness.Frames(2, KeyCode.Escape);   // on the first page: nothing to go back to
@@ -215,7 +215,7 @@ public class InterfaceTests
     }
 
     [Fact]
-    public void Job27_Effects()
+    public void Effects()
     {
         StartMansion();
         var fx = GhostMansionFactory.CreateFx(Assets.CastFx, Far);
@@ -278,7 +278,7 @@ public class InterfaceTests
     }
 
     [Fact]
-    public void Job28_TouchDirection()
+    public void TouchDirection()
     {
         var player = StartMansion();
         var touch = player.GetComponent<PlayerTouchController>();

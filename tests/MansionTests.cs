@@ -1,4 +1,4 @@
-// Jobs 1-3 and 25: the mansion's generation, its lighting, a light source's map and the game manager.
+// The mansion's generation, its lighting, a light source's map and the game manager.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,7 +48,7 @@ public class MansionTests
     }
 
     [Fact]
-    public void Job01_GenerateTheMansion()
+    public void GenerateTheMansion()
     {
         Harness.Start(0);
         PlayerPrefs.SetString("DungeonSize", "Medium");
@@ -176,7 +176,7 @@ public class MansionTests
     }
 
     [Fact]
-    public void Job02_LightTheMansion()
+    public void LightTheMansion()
     {
         Harness.Start(1);
         Harness.Frames(1);
@@ -247,7 +247,7 @@ public class MansionTests
     }
 
     [Fact]
-    public void Job03_LightSourceMap()
+    public void LightSourceMap()
     {
         Harness.Start(1);
         Harness.Frames(1);
@@ -268,7 +268,7 @@ public class MansionTests
     }
 
     [Fact]
-    public void Job25_GameManager()
+    public void GameManager()
     {
         Harness.Start(1);
         Harness.Frames(1);

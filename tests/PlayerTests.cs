@@ -1,4 +1,4 @@
-// The player's jobs (JOBS.md 4-12): moving, casting and selecting spells, bombs, projectiles, fireball, lightning,
+// The player: moving, casting and selecting spells, bombs, projectiles, fireball, lightning,
 // shield and auto-aim, in the mansion scene with the player moved to an empty far spot (grid cell 416,416).
 using System.Linq;
 using CreativeSpore.GhostMansion;
@@ -36,7 +36,7 @@ public class PlayerTests
     static void Cast(KeyCode spell, KeyCode direction) { Harness.Frames(1, spell); Harness.Frames(1, direction); }
 
     [Fact]
-    public void Job04_MoveThePlayer()
+    public void MoveThePlayer()
     {
         Harness.Start(1);
         var player = Player();
@@ -57,7 +57,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void Job05_CastTheSelectedSpell()
+    public void CastTheSelectedSpell()
     {
         Harness.Start(1);
         var player = Player(10, 20);
@@ -101,7 +101,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void Job06_SelectASpell()
+    public void SelectASpell()
     {
         Harness.Start(1);
         var player = Player();
@@ -127,7 +127,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void BadSpellIndexFromTheHudSelectsSpell0AndCastsStill_Issue8()
+    public void BadSpellIndexFromTheHudSelectsSpell0AndCastsStill()
     {
         Harness.Start(1);
         var player = Player();
@@ -144,7 +144,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void Job07_DropABomb()
+    public void DropABomb()
     {
         Harness.Start(1);
         var player = Player();
@@ -196,7 +196,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void Job08_ProjectileHit()
+    public void ProjectileHit()
     {
         Harness.Start(1);
         var player = Player();
@@ -232,7 +232,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void Job09_FireBall()
+    public void FireBall()
     {
         Harness.Start(1);
         var player = Player();
@@ -253,7 +253,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void Job10_LightningBolt()
+    public void LightningBolt()
     {
         Harness.Start(1);
         var player = Player();
@@ -276,7 +276,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void Job11_MagicShield()
+    public void MagicShield()
     {
         Harness.Start(1);
         var player = Player();
@@ -333,7 +333,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void Job12_AutoAim()
+    public void AutoAim()
     {
         Harness.Start(1);
         PlayerPrefs.SetString("AutoAiming", "On");

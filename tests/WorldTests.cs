@@ -1,4 +1,4 @@
-// Jobs 13-22: pickups, shop, altars, exit, doors, chests, containers, spawners, traps, teleports.
+// The world: pickups, shop, altars, exit, doors, chests, containers, spawners, traps, teleports.
 using System.Linq;
 using CreativeSpore.GhostMansion;
 using UnityEngine;
@@ -24,7 +24,7 @@ public class WorldTests
     static string Text(string name) { return GameObject.Find(name).GetComponent<UnityEngine.UI.Text>().text; }
 
     [Fact]
-    public void Job13_PickUpItems()
+    public void PickUpItems()
     {
         var player = Player();
         float maxHealth = player.HealthBhv.MaxHealth;
@@ -52,7 +52,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void Job14_BuyInTheShop()
+    public void BuyInTheShop()
     {
         var player = Player();
         player.Params.SetParam("Coins", 3);
@@ -79,7 +79,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void Job15_DeliverBooks()
+    public void DeliverBooks()
     {
         var player = Player();
         player.Params.SetParam("BlueBook", 1);
@@ -94,7 +94,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void Job16_ExitTheMansion()
+    public void ExitTheMansion()
     {
         var player = Player();
         Assert.False(GameObject.Find("ExitPortalSpawner"));
@@ -124,7 +124,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void Job17_OpenDoors()
+    public void OpenDoors()
     {
         var player = Player();
         var door = Tile(Assets.Door, Spot + new Vector3(0.25f, 0, 0));
@@ -162,7 +162,7 @@ public class WorldTests
     static int ItemsNear(Vector3 pos) { return Object.FindObjectsOfType<CollectibleBehaviour>().Count(c => Vector3.Distance(c.transform.position, pos) < 0.5f); }
 
     [Fact]
-    public void Job18_OpenChests()
+    public void OpenChests()
     {
         var player = Player();
         var chest = Tile(Assets.Chest, Spot + new Vector3(0.25f, 0, 0));
@@ -175,7 +175,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void Job19_BreakContainers()
+    public void BreakContainers()
     {
         var player = Player();
         player.Mana = 10;
@@ -197,7 +197,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void Job20_SpawnThings()
+    public void SpawnThings()
     {
         Player();
         var hiding = Object.FindObjectsOfType<ContainerController>().Select(c => c.GetComponent<SpawnContainer>().SpawnPoints)
@@ -243,7 +243,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void Job21_Traps()
+    public void Traps()
     {
         var player = Player();
         float health = player.HealthBhv.Health;
@@ -272,7 +272,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void Job22_Teleport()
+    public void Teleport()
     {
         var player = Player();
         player.Mana = 10;
