@@ -66,14 +66,14 @@ public class LightningBoltFx : MonoBehaviour
         }
         if (Source)
         {
-            m_lastSourcePos = Source.transform.position;
+            m_lastSourcePos = Source.position;
         }
 
-        Vector3 targetPos = (Source ? Source.position + SourceOffset : m_lastSourcePos);
-        Vector3 sourcePos = (Target ? Target.position + TargetOffset : m_lastTargetPos);
+        Vector3 sourcePos = (Source ? Source.position + SourceOffset : m_lastSourcePos);
+        Vector3 targetPos = (Target ? Target.position + TargetOffset : m_lastTargetPos);
         // The distance is planar, so the number of zigzags depends only on the x/y length.
-        float distance = Vector2.Distance(targetPos, sourcePos);
-        Vector2 perpDir = Vector3.Cross(Vector3.forward, sourcePos - targetPos).normalized;
+        float distance = Vector2.Distance(sourcePos, targetPos);
+        Vector2 perpDir = Vector3.Cross(Vector3.forward, targetPos - sourcePos).normalized;
 
         float rad2Pi = Mathf.PI * 2;
         for (int i = 0; i < particles.Length; ++i)
@@ -81,7 +81,7 @@ public class LightningBoltFx : MonoBehaviour
             // Spreads particles evenly from one end to the other; needs at least two particles, or
             // this divides by zero.
             float factor = i / (float)(particles.Length - 1);
-            Vector3 posFromTo = Vector3.Lerp(targetPos, sourcePos, factor);
+            Vector3 posFromTo = Vector3.Lerp(sourcePos, targetPos, factor);
 
             // The wave has Zigs/2 cycles per unit of length, and moves over time at Speed.
             float sinFactor = Mathf.Cos(factor * distance * rad2Pi * Zigs / 2 + Time.time * Speed);
