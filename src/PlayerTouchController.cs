@@ -25,7 +25,7 @@ public class PlayerTouchController : MonoBehaviour
         if (Input.GetMouseButton(0))
         {
             Ray inputRay = m_camera.Camera.ScreenPointToRay(Input.mousePosition);
-            Vector2 orig = (Vector2)inputRay.origin;
+            Vector2 orig = inputRay.origin;
             // Depth is dropped, so the direction is planar and of unit length, or zero when the
             // press is on the object.
             m_movingDir = (orig - (Vector2)transform.position).normalized;                

@@ -184,7 +184,7 @@ namespace CreativeSpore.GhostMansion
         {
             if (m_pickupDelayTimer <= 0 && other.CompareTag("Player"))
             {
-                PlayerBehaviour player = ObjectCounter<PlayerBehaviour>.GetComponent(other.gameObject);
+                PlayerBehaviour player = ObjectCounter<PlayerBehaviour>.GetComponent(other);
 
                 //check price
                 if (Price > 0)

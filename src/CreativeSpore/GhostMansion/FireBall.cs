@@ -25,7 +25,7 @@ namespace CreativeSpore.GhostMansion
             LightingMap2D lightingMap = LightingMap2D.Instance;
 
             if (lightingMap)
-                LightingMap2D.Instance.AddLight(transform, Color.red, 3, 170, 224, 64, 32);
+                lightingMap.AddLight(transform, Color.red, 3, 170, 224, 64, 32);
         }
 
         

@@ -214,7 +214,7 @@ namespace CreativeSpore.GhostMansion
                 transform = transform,
                 radius = 6,
                 value = 255,
-                color32 = (Color32)new Color32((byte)Random.Range(0, 256), (byte)Random.Range(0, 256), (byte)Random.Range(0, 256), 255)
+                color32 = new Color32((byte)Random.Range(0, 256), (byte)Random.Range(0, 256), (byte)Random.Range(0, 256), 255)
             });
         }
 
@@ -499,12 +499,12 @@ namespace CreativeSpore.GhostMansion
         }
         byte GetLightValue(int gx, int gy)
         {
-            int _i = (gy * GridWidth + gx) * 4;
+            int idx = (gy * GridWidth + gx) * 4;
             // Out-of-range indices are only logged, and the array access that follows still
             // throws.
-            if (_i < 0 || _i >= m_colors32.Length)
+            if (idx < 0 || idx >= m_colors32.Length)
                 Debug.Log("GetLightValue");
-            return (byte)(255 - m_colors32[_i].a);
+            return (byte)(255 - m_colors32[idx].a);
         }
 
         void SetLightValue(Point position, Point offset, int value, Color32 color32)

@@ -397,8 +397,7 @@ namespace CreativeSpore.GhostMansion
                 CreatureController enemy = enemies[i];
                 // Only x and y count; converting to Vector2 drops depth from the distance and the
                 // ray.
-                var dx = enemy.transform.TransformPoint(ProjectileOffset) - transform.TransformPoint(ProjectileOffset);
-                Vector2 dv = dx;
+                Vector2 dv = enemy.transform.TransformPoint(ProjectileOffset) - transform.TransformPoint(ProjectileOffset);
                 Ray ray = new Ray(transform.TransformPoint(ProjectileOffset), dv);
                 RaycastHit hit;
                 // An enemy counts only within sight distance and with no collider on the Walls

@@ -177,9 +177,8 @@ namespace CreativeSpore.GhostMansion
                 for(int i = 0; i < ghosts.Count; ++i)
                 {
                     CreatureController ghost = ghosts[i];
-                    int iX, iY;
-                    iX = BrushUtil.GetGridX(ghost.transform.position, m_tilemapGroup.Tilemaps[0].CellSize) - iXPly;
-                    iY = BrushUtil.GetGridY(ghost.transform.position, m_tilemapGroup.Tilemaps[0].CellSize) - iYPly;
+                    int iX = BrushUtil.GetGridX(ghost.transform.position, m_tilemapGroup.Tilemaps[0].CellSize) - iXPly;
+                    int iY = BrushUtil.GetGridY(ghost.transform.position, m_tilemapGroup.Tilemaps[0].CellSize) - iYPly;
                     // Ghosts outside the minimap window are skipped. The buffer is row-major, so
                     // the index is iY * width + iX.
                     if(iX >= 0 && iX < MinimapImg.texture.width && iY >= 0 && iY < MinimapImg.texture.height)

@@ -46,7 +46,7 @@ namespace CreativeSpore.GhostMansion
 
             LightingMap2D lightingMap = LightingMap2D.Instance;
             if (lightingMap)
-                LightingMap2D.Instance.AddLight(transform, Color.cyan, 2, 170, 224, 64, 32);
+                lightingMap.AddLight(transform, Color.cyan, 2, 170, 224, 64, 32);
         }
 
         void OnActivateSkill(CastableSkillData.CastedSkillData skillData)
