@@ -58,7 +58,7 @@ namespace CreativeSpore.GhostMansion
                     m_spriteRenderer.sprite = DyingSprite;
                     // Visible while cos(2π·10·t²/DyingTime) ≥ 0. The phase grows with t², so
                     // blinking speeds up.
-                    float alpha = (Mathf.Cos(m_dyingTimer * 3.1415926f * 2f * 10 * m_dyingTimer / DyingTime) >= 0) ? 1 : 0;
+                    float alpha = (Mathf.Cos(m_dyingTimer * Mathf.PI * 2f * 10 * m_dyingTimer / DyingTime) >= 0) ? 1 : 0;
                     m_spriteRenderer.color = new Color(m_spriteRenderer.color.r, m_spriteRenderer.color.g, m_spriteRenderer.color.b, alpha);
                 }
             }            
